@@ -222,6 +222,11 @@ namespace DsMonitor.Model
         public string Checksum { get; set; }
 
         /// <summary>
+        /// カラーデータのバイト列を取得または設定します。
+        /// </summary>
+        public byte[] Data { get; set; }
+
+        /// <summary>
         /// ColorDataInformationのコンストラクターです。
         /// </summary>
         public ColorDataInformation()
