@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.VisualBasic.FileIO;
 
 namespace DsMonitor.Model
@@ -62,12 +63,12 @@ namespace DsMonitor.Model
 
         /// <summary>
         /// Returns the row with the highest FirmwareVersion for the class, or null if none matches.
-        /// Versions compare as strings, so "9" sorts above "10".
+        /// Versions compare with their digit runs as numbers, so "10" sorts above "9".
         /// </summary>
         public FirmwareTableItem Query(string mediaClass)
         {
             var itemEnumerable = Items.Where(item => item.RfidMediaClass == mediaClass)
-                                      .OrderByDescending(item => item.FirmwareVersion);
+                                      .OrderByDescending(item => Regex.Replace(item.FirmwareVersion, @"\d+", number => number.Value.PadLeft(20, '0')));
 
             // itemEnumerable をマテリアライズして返す
             return itemEnumerable.FirstOrDefault();
