@@ -23,6 +23,11 @@ namespace DsMonitor.ViewModel
         private const int StatusFirstError = 100;
 
         /// <summary>
+        /// The code that stands for a printer the library cannot reach.
+        /// </summary>
+        private const int StatusOffline = -1;
+
+        /// <summary>
         /// For each status code: the key of its texts in the [Printer] section, the status and
         /// its details.
         /// </summary>
@@ -71,8 +76,7 @@ namespace DsMonitor.ViewModel
             {
                 this.Change(info =>
                 {
-                    SetStatus(info, OfflineTexts, status);
-                    info.IsOffline = true;
+                    SetStatus(info, OfflineTexts, StatusOffline);
                 });
                 return;
             }
@@ -81,8 +85,6 @@ namespace DsMonitor.ViewModel
             {
                 string[] texts;
                 SetStatus(info, StatusTexts.TryGetValue(status, out texts) ? texts : UnknownStatusTexts, status);
-                info.IsError = status >= StatusFirstError;
-                info.IsPrinting = status == StatusPrinting;
 
                 info.Media = this.GetText(DsPrinterApi.TextMediaSize);
                 info.MediaCount = this.GetCount(DsPrinterApi.CountMedia);
@@ -106,11 +108,7 @@ namespace DsMonitor.ViewModel
         /// </summary>
         public override void SetStatusToPrinting()
         {
-            this.Change(info =>
-            {
-                SetStatus(info, StatusTexts[StatusPrinting], StatusPrinting);
-                info.IsPrinting = true;
-            });
+            this.Change(info => SetStatus(info, StatusTexts[StatusPrinting], StatusPrinting));
         }
 
         /// <summary>
@@ -126,15 +124,15 @@ namespace DsMonitor.ViewModel
 
         /// <summary>
         /// Sets the status texts (key, status, details) from the [Printer] section, the code in
-        /// place of {0}, and clears the state flags.
+        /// place of {0}, and the state flags that the code stands for.
         /// </summary>
         private static void SetStatus(PrinterInformation info, string[] texts, int code)
         {
             info.Status = I18nRepository.Get("Printer", texts[0], texts[1]);
             info.StatusDescription = string.Format(I18nRepository.Get("Printer", texts[0] + "Description", texts[2]), code);
-            info.IsError = false;
-            info.IsPrinting = false;
-            info.IsOffline = false;
+            info.IsError = code >= StatusFirstError;
+            info.IsPrinting = code == StatusPrinting;
+            info.IsOffline = code == StatusOffline;
         }
 
         private bool SendColorData(ColorDataInformation colorData)
