@@ -47,7 +47,8 @@ namespace DsMonitor.View
             ((GridView)this.PrinterListView.View).Columns[1].Header = I18nRepository.Get("PrinterErrorNotificationWindow", "Status", "Status");
             ((GridView)this.PrinterListView.View).Columns[2].Header = I18nRepository.Get("PrinterErrorNotificationWindow", "StatusDescription", "Details");
 
-            this.icon = System.Drawing.SystemIcons.Warning;
+            // SystemIcons.Warning is shared by the process, so this window takes its own copy.
+            this.icon = (System.Drawing.Icon)System.Drawing.SystemIcons.Warning.Clone();
             // The icon handle is converted into a WPF bitmap. this.icon is kept so it can be
             // disposed in Window_Closed.
             this.HearderImage.Source = Imaging.CreateBitmapSourceFromHIcon(this.icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());

@@ -351,8 +351,9 @@ namespace DsMonitor.ViewModel
         // ファームウェア更新後の画面処理
         private void UpdateFirmware_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
-            // A non-bool result counts as failure.
-            this.success_UpdateFirmware = (e.Result as bool?) ?? false;
+            // An exception in the worker or a non-bool result counts as failure. e.Result
+            // rethrows the worker's exception, so it is read only when there is none.
+            this.success_UpdateFirmware = (e.Error == null) && ((e.Result as bool?) ?? false);
 
             this.waitPopupDialog.Close();
             this.waitPopupDialog = null;
