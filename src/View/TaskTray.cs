@@ -41,7 +41,7 @@ namespace DsMonitor.View
             CreateMainMenu(menuStrip);
             notifyIcon.ContextMenuStrip = menuStrip;
 
-            notifyIcon.MouseDoubleClick += new MouseEventHandler(_notifyIcon_MouseDoubleClick);
+            notifyIcon.MouseDoubleClick += new MouseEventHandler(notifyIcon_MouseDoubleClick);
         }
 
         public void Dispose()
@@ -131,7 +131,7 @@ namespace DsMonitor.View
             Settings.Default.Save();
         }
 
-        private void _notifyIcon_MouseDoubleClick(object sender, MouseEventArgs e)
+        private void notifyIcon_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             ShowWindowProc();
         }
