@@ -49,8 +49,7 @@ namespace DsMonitor
 
                 IsInisializeFinished = false;
 
-                CultureInfo language = CultureInfo.CurrentCulture;
-                I18nRepository.Load(language);
+                I18nRepository.Load(CultureInfo.CurrentCulture);
 
                 MessageBoxViewModel.Showing += new MessageBoxHandler(MessageBoxView.Show);
 
@@ -63,8 +62,7 @@ namespace DsMonitor
                     return;
                 }
 
-                bool result = AppMutex.Create();
-                if (!result)
+                if (!AppMutex.Create())
                 {
                     MessageBoxView.Show("AlreadyRunningApplication");
                     Shutdown();
@@ -83,8 +81,7 @@ namespace DsMonitor
                 ShowTaskTray(this.StartupMode, printerMonitor);
 
                 // ファームウェアテーブルを読み込む
-                bool isLoaded = printerMonitor.LoadFirmwareTables();
-                if (!isLoaded)
+                if (!printerMonitor.LoadFirmwareTables())
                 {
                     MessageBoxView.Show("FailStartApplication");
                     Shutdown();

@@ -67,11 +67,9 @@ namespace DsMonitor.Model
         /// </summary>
         public FirmwareTableItem Query(string mediaClass)
         {
-            var itemEnumerable = Items.Where(item => item.RfidMediaClass == mediaClass)
-                                      .OrderByDescending(item => Regex.Replace(item.FirmwareVersion, @"\d+", number => number.Value.PadLeft(20, '0')));
-
-            // itemEnumerable をマテリアライズして返す
-            return itemEnumerable.FirstOrDefault();
+            return Items.Where(item => item.RfidMediaClass == mediaClass)
+                        .OrderByDescending(item => Regex.Replace(item.FirmwareVersion, @"\d+", number => number.Value.PadLeft(20, '0')))
+                        .FirstOrDefault();
         }
     }
 }

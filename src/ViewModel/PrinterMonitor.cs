@@ -120,12 +120,10 @@ namespace DsMonitor.ViewModel
                 // nothing.
                 this._Printers.Clear();
 
-                List<PrinterViewModel> printerTemp = this.ScanPrinterViewModels();
-
                 List<PrinterInformation> printerInfos = new List<PrinterInformation>();
                 // Printers are added in name order, which the window's index-based selection
                 // depends on.
-                foreach (var printerViewModel in printerTemp.OrderBy(p => p.Name))
+                foreach (var printerViewModel in this.ScanPrinterViewModels().OrderBy(p => p.Name))
                 {
                     printerInfos.Add(printerViewModel.PrinterInformation);
                     this._Printers.Add(printerViewModel);
